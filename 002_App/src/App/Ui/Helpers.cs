@@ -9,6 +9,7 @@ using System.Windows;
 using System.Windows.Resources;
 using System.Windows.Forms;
 using System.Windows.Media;
+using System.Windows.Media.Imaging;
 using System.Windows.Controls;
 using BrokenBot.Cultures;
 using BrokenBot.Properties;
@@ -39,6 +40,27 @@ namespace App.Ui
         private static int server_errors = ResourceTable2.ReadInt(17672);
         private static int MAX_SERVER_ERRORS = ResourceTable2.ReadInt(17676);
         private static object oc_server_lock_escape = new object();
+
+        /// <summary>
+        /// Copies the bitmap's pixels into a frozen BitmapSource, so the caller may dispose the
+        /// bitmap as soon as this returns and the image can be used from any thread.
+        /// </summary>
+        public static BitmapSource LoadImage(System.Drawing.Bitmap bitmap)
+        {
+            System.Drawing.Imaging.BitmapData data = bitmap.LockBits(new System.Drawing.Rectangle(0, 0, bitmap.Width, bitmap.Height),
+                System.Drawing.Imaging.ImageLockMode.ReadOnly, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+            try
+            {
+                BitmapSource source = BitmapSource.Create(bitmap.Width, bitmap.Height, bitmap.HorizontalResolution, bitmap.VerticalResolution,
+                    PixelFormats.Bgra32, null, data.Scan0, data.Stride * bitmap.Height, data.Stride);
+                source.Freeze();
+                return source;
+            }
+            finally
+            {
+                bitmap.UnlockBits(data);
+            }
+        }
     }
 
     internal sealed class EmptyMarker

@@ -57,6 +57,17 @@ namespace App.Ui
             UpdatePosition();
         }
 
+        /// <summary>
+        /// Has the adorner layer that holds this adorner place it again, which asks
+        /// GetDesiredTransform for the new offset.
+        /// </summary>
+        private void UpdatePosition()
+        {
+            AdornerLayer layer = Parent as AdornerLayer;
+            if (layer != null)
+                layer.Update(AdornedElement);
+        }
+
         public double GetOffsetY()
         {
             return offsetY;

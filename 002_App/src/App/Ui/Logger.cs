@@ -402,7 +402,7 @@ namespace App.Ui {
         /// <summary>
         /// Icon grid that LogItem indexes as [tag row, (int)LogLevel].
         /// </summary>
-        private static BitmapSource[,] logtagImages;
+        private static BitmapSource[,] logtagImages = CreateBlankIcons();
 
         private bool firstRun;
         public bool IsActive;
@@ -414,6 +414,7 @@ namespace App.Ui {
         private ObservableCollection<LogItem> logListFull = new ObservableCollection<LogItem>();
         private ObservableCollection<LogItem> logList_ = new ObservableCollection<LogItem>();
         private StreamWriter logWriter_1;
+        private string logFileName;
         private bool logWriterOpen;
         private Queue queueMemoryLog;
         private Thread threadWorker;
@@ -432,7 +433,84 @@ namespace App.Ui {
 
         public void SetLogItems(ObservableCollection<LogItem> items)
         {
+            this.logList_ = items;
         }
+
+        /// <summary>
+        /// Fills every cell of the icon grid with one blank placeholder, as the icon art is not
+        /// part of this source.
+        /// </summary>
+        private static BitmapSource[,] CreateBlankIcons()
+        {
+            BitmapSource blank;
+            using (Bitmap bitmap = new Bitmap(16, 16))
+                blank = ReportHelper.LoadImage(bitmap);
+            BitmapSource[,] icons = new BitmapSource[Enum.GetNames(typeof(Logtags)).Length, Enum.GetNames(typeof(LogLevel)).Length];
+            for (int tag = 0; tag < icons.GetLength(0); tag++)
+                for (int level = 0; level < icons.GetLength(1); level++)
+                    icons[tag, level] = blank;
+            return icons;
+        }
+
+        #region Logging
+        /// <summary>
+        /// Only names the file; OpenLogFile opens it. Neither takes oc_logger, because the
+        /// constructor calls both before that static field is set.
+        /// </summary>
+        public void SetLogFile(string fileName)
+        {
+            this.logFileName = fileName;
+        }
+
+        /// <summary>
+        /// Opens the named file for appending, closing one opened before.
+        /// </summary>
+        public void OpenLogFile()
+        {
+            if (this.logWriterOpen)
+                this.logWriter_1.Close();
+            this.logWriter_1 = new StreamWriter(this.logFileName, true) { AutoFlush = true };
+            this.logWriterOpen = true;
+        }
+
+        /// <summary>
+        /// With writeToFile, writes a timestamped line with the level name and the tag's text to
+        /// the open log file; with showInList, adds a row for the message to the collection that
+        /// GetLogItems returns, on the application's thread when there is one.
+        /// </summary>
+        public void Log(string message, LogLevel level, Logtags tag, bool writeToFile, bool showInList)
+        {
+            LogEntry entry = new LogEntry { Loglevel = level, Logtag = logtagstrings[(int)tag], Logmessage = message, Logtime = DateTime.Now };
+            lock (oc_logger)
+            {
+                if (writeToFile && this.logWriterOpen)
+                    this.logWriter_1.WriteLine("{0:yyyy-MM-dd HH:mm:ss} [{1}] [{2}] {3}", entry.Logtime, this.loglevelnames[(int)level], entry.Logtag, message);
+            }
+            if (!showInList)
+                return;
+            LogItem item = new LogItem(entry);
+            if (Application.Current == null || Application.Current.Dispatcher.CheckAccess())
+                this.logList_.Add(item);
+            else
+                Application.Current.Dispatcher.BeginInvoke(new Action(() => this.logList_.Add(item)));
+        }
+
+        /// <summary>
+        /// For detail messages; they are logged as Log logs them.
+        /// </summary>
+        public void LogVerbose(string message, LogLevel level, Logtags tag, bool writeToFile, bool showInList)
+        {
+            this.Log(message, level, tag, writeToFile, showInList);
+        }
+
+        /// <summary>
+        /// Logs a failure and its details as a General error, to the file and the list.
+        /// </summary>
+        public void LogError(string message, string details)
+        {
+            this.Log(message + Environment.NewLine + details, LogLevel.Error, Logtags.General, true, true);
+        }
+        #endregion
 
         public int Displayed
         {
@@ -494,12 +572,13 @@ namespace App.Ui {
                 // case-insensitive, so both name the same folder.
                 if (!Directory.Exists(string.Format(@"{0}\Logs", dataFolder)))
                     Directory.CreateDirectory(Path.Combine(dataFolder, "Logs"));
-                // Starts from the sortable "s" form (yyyy-MM-ddTHH:mm:ss), removes every
-                // occurrence of a string-table separator and every dash, then replaces T with that
-                // same separator. The order matters: the separator is stripped before T is turned
-                // into it, so only the date/time boundary keeps it.
+                // Starts from the sortable "s" form (yyyy-MM-ddTHH:mm:ss), removes every colon,
+                // since .NET Framework refuses a file name that holds one, then every occurrence of
+                // a string-table separator and every dash, and replaces T with that same
+                // separator. The order matters: the separator is stripped before T is turned into
+                // it, so only the date/time boundary keeps it.
                 this.SetLogFile(string.Format(@"{0}\logs\bot_log {1}.txt", dataFolder,
-                                                DateTime.Now.ToString("s").Replace(StringTable2.ReadString(5443), "").Replace("-", "").Replace("T", StringTable2.ReadString(5443))));
+                                                DateTime.Now.ToString("s").Replace(":", "").Replace(StringTable2.ReadString(5443), "").Replace("-", "").Replace("T", StringTable2.ReadString(5443))));
                 // Opens the file named by SetLogFile, so these two calls must stay in this order.
                 this.OpenLogFile();
             }
