@@ -28,6 +28,7 @@ namespace App.Ui
             rectangle.Height = size.Height;
             rectangle.IsHitTestVisible = ResourceTable2.ReadInt(27084) != 0;
             highlight = rectangle;
+            AddVisualChild(highlight);
         }
 
         /// <summary>
@@ -63,7 +64,7 @@ namespace App.Ui
         /// </summary>
         private void UpdatePosition()
         {
-            AdornerLayer layer = Parent as AdornerLayer;
+            AdornerLayer layer = VisualTreeHelper.GetParent(this) as AdornerLayer;
             if (layer != null)
                 layer.Update(AdornedElement);
         }
