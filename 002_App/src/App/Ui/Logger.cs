@@ -254,15 +254,15 @@ namespace App.Ui {
                 {
                     // Formats the error text under en-US and then restores both thread cultures,
                     // so the caller's culture is unchanged after the catch.
-                    var culture1 = Thread.CurrentThread.CurrentCulture;
-                    var culture2 = Thread.CurrentThread.CurrentUICulture;
+                    var culture = Thread.CurrentThread.CurrentCulture;
+                    var uiCulture = Thread.CurrentThread.CurrentUICulture;
                     Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
                     Thread.CurrentThread.CurrentUICulture = new CultureInfo("en-US");
                     string msg = string.Format(
                         @"Critical network error occurred while attempting to update bot. Error Detail:{0}",
                         ex.ToString());
-                    Thread.CurrentThread.CurrentCulture = culture1;
-                    Thread.CurrentThread.CurrentUICulture = culture2;
+                    Thread.CurrentThread.CurrentCulture = culture;
+                    Thread.CurrentThread.CurrentUICulture = uiCulture;
                     if (!String.IsNullOrEmpty(msg))
                         MessageBox.Show(msg, "Bot Error");
                 }
@@ -408,19 +408,19 @@ namespace App.Ui {
         public bool IsActive;
 
         /// <summary>
-        /// Three separate collections. Only logList_ is handed out, through GetLogItems.
+        /// Three separate collections. Only logList is handed out, through GetLogItems.
         /// </summary>
         private ObservableCollection<LogEntry> logListFiltered = new ObservableCollection<LogEntry>();
         private ObservableCollection<LogItem> logListFull = new ObservableCollection<LogItem>();
-        private ObservableCollection<LogItem> logList_ = new ObservableCollection<LogItem>();
-        private StreamWriter logWriter_1;
+        private ObservableCollection<LogItem> logList = new ObservableCollection<LogItem>();
+        private StreamWriter logWriter;
         private string logFileName;
         private bool logWriterOpen;
         private Queue queueMemoryLog;
         private Thread threadWorker;
         private int Logger_Verbosity;
         private bool Logger_ShellOut;
-        private int Displayed_;
+        private int displayed;
         #endregion
 
         /// <summary>
@@ -428,12 +428,12 @@ namespace App.Ui {
         /// </summary>
         public ObservableCollection<LogItem> GetLogItems()
         {
-            return this.logList_;
+            return this.logList;
         }
 
         public void SetLogItems(ObservableCollection<LogItem> items)
         {
-            this.logList_ = items;
+            this.logList = items;
         }
 
         /// <summary>
@@ -468,8 +468,8 @@ namespace App.Ui {
         public void OpenLogFile()
         {
             if (this.logWriterOpen)
-                this.logWriter_1.Close();
-            this.logWriter_1 = new StreamWriter(this.logFileName, true) { AutoFlush = true };
+                this.logWriter.Close();
+            this.logWriter = new StreamWriter(this.logFileName, true) { AutoFlush = true };
             this.logWriterOpen = true;
         }
 
@@ -484,15 +484,15 @@ namespace App.Ui {
             lock (oc_logger)
             {
                 if (writeToFile && this.logWriterOpen)
-                    this.logWriter_1.WriteLine("{0:yyyy-MM-dd HH:mm:ss} [{1}] [{2}] {3}", entry.Logtime, this.loglevelnames[(int)level], entry.Logtag, message);
+                    this.logWriter.WriteLine("{0:yyyy-MM-dd HH:mm:ss} [{1}] [{2}] {3}", entry.Logtime, this.loglevelnames[(int)level], entry.Logtag, message);
             }
             if (!showInList)
                 return;
             LogItem item = new LogItem(entry);
             if (Application.Current == null || Application.Current.Dispatcher.CheckAccess())
-                this.logList_.Add(item);
+                this.logList.Add(item);
             else
-                Application.Current.Dispatcher.BeginInvoke(new Action(() => this.logList_.Add(item)));
+                Application.Current.Dispatcher.BeginInvoke(new Action(() => this.logList.Add(item)));
         }
 
         /// <summary>
@@ -514,8 +514,8 @@ namespace App.Ui {
 
         public int Displayed
         {
-            get { return this.Displayed_; }
-            set { this.Displayed_ = value; }
+            get { return this.displayed; }
+            set { this.displayed = value; }
         }
 
         #region Private constructor
@@ -587,15 +587,15 @@ namespace App.Ui {
                 // Any failure in folder or file setup is reported the same way as LogItem's errors
                 // and the constructor still completes. The singleton therefore exists even when no
                 // log file could be opened.
-                var culture1 = Thread.CurrentThread.CurrentCulture;
-                var culture2 = Thread.CurrentThread.CurrentUICulture;
+                var culture = Thread.CurrentThread.CurrentCulture;
+                var uiCulture = Thread.CurrentThread.CurrentUICulture;
                 Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
                 Thread.CurrentThread.CurrentUICulture = new CultureInfo("en-US");
                 string msg = string.Format(
                     @"Critical network error occurred while attempting to update bot. Error Detail:{0}",
                     e.ToString());
-                Thread.CurrentThread.CurrentCulture = culture1;
-                Thread.CurrentThread.CurrentUICulture = culture2;
+                Thread.CurrentThread.CurrentCulture = culture;
+                Thread.CurrentThread.CurrentUICulture = uiCulture;
                 if (!String.IsNullOrEmpty(msg))
                     MessageBox.Show(msg, "Bot Error");
             }
