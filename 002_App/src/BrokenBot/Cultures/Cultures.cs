@@ -31,41 +31,39 @@ namespace BrokenBot.Cultures
         {
             if (!bFoundInstalledCultures)
             {
-                Logger.GetInstance().LogVerbose(StringTable2.ReadString(52136), (Logger.LogLevel) (uint) ResourceTable2.ReadInt(27176), (Logger.Logtags) (uint) ResourceTable2.ReadInt(27180),
+                Logger.GetInstance().LogVerbose(StringTable2.ReadString(52136), (Logger.LogLevel) ResourceTable2.ReadInt(27176), (Logger.Logtags) ResourceTable2.ReadInt(27180),
                     (ResourceTable2.ReadInt(27184) != 0), ResourceTable2.ReadInt(27188) != 0);
                 // The resource names are read from the assembly that declares the runtime type of
                 // this object.
                 string[] manifestResourceNames = GetType().Assembly.GetManifestResourceNames();
-                CultureInfo culture = new CultureInfo("");
-                string[] strArray = manifestResourceNames;
                 // The start index and the step come from the resource table.
-                int num1 = ResourceTable2.ReadInt(27192);
-                while (num1 < strArray.Length)
+                int index = ResourceTable2.ReadInt(27192);
+                while (index < manifestResourceNames.Length)
                 {
-                    string str1 = strArray[num1];
+                    string resourceName = manifestResourceNames[index];
                     try
                     {
                         // A name must contain both marker strings to count as a culture resource;
                         // all others are skipped.
-                        if (str1.Contains(StringTable2.ReadString(52195)))
+                        if (resourceName.Contains(StringTable2.ReadString(52195)))
                         {
-                            if (str1.Contains(StringTable2.ReadString(52216)))
+                            if (resourceName.Contains(StringTable2.ReadString(52216)))
                             {
                                 // Drops a fixed-length prefix, then takes a substring from a
                                 // resource-table start whose length is the marker's position in
                                 // the shortened name; that text is the culture name.
-                                string str2 = str1.Substring(ResourceTable2.ReadInt(27196));
-                                string str3 = str2.Substring(ResourceTable2.ReadInt(27200), str2.IndexOf(StringTable2.ReadString(52216)));
+                                string shortenedName = resourceName.Substring(ResourceTable2.ReadInt(27196));
+                                string cultureName = shortenedName.Substring(ResourceTable2.ReadInt(27200), shortenedName.IndexOf(StringTable2.ReadString(52216)));
                                 // Unknown culture names throw CultureNotFoundException, and bad
                                 // substring bounds throw ArgumentOutOfRangeException; both derive
                                 // from ArgumentException, so that resource is skipped and the scan
                                 // goes on. List.Add does not check for duplicates, so two
                                 // resources naming the same culture add it twice.
-                                culture = CultureInfo.GetCultureInfo(str3);
+                                CultureInfo culture = CultureInfo.GetCultureInfo(cultureName);
                                 pSupportedCultures.Add(culture);
                                 Logger.GetInstance()
-                                    .LogVerbose(string.Format(StringTable2.ReadString(52239), (object) culture.DisplayName, (object) culture.Name),
-                                        (Logger.LogLevel) (uint) ResourceTable2.ReadInt(27204), (Logger.Logtags) (uint) ResourceTable2.ReadInt(27208),
+                                    .LogVerbose(string.Format(StringTable2.ReadString(52239), culture.DisplayName, culture.Name),
+                                        (Logger.LogLevel) ResourceTable2.ReadInt(27204), (Logger.Logtags) ResourceTable2.ReadInt(27208),
                                         (ResourceTable2.ReadInt(27212) != 0),
                                         (ResourceTable2.ReadInt(27216) != 0));
                             }
@@ -75,7 +73,7 @@ namespace BrokenBot.Cultures
                     {
                     }
 
-                    num1 += ResourceTable2.ReadInt(27220);
+                    index += ResourceTable2.ReadInt(27220);
                 }
 
                 // Set only after the whole loop, so an instance built while a scan is still
@@ -104,18 +102,9 @@ namespace BrokenBot.Cultures
         {
             get
             {
-                ObjectDataProvider objectDataProvider = m_provider;
-                if (objectDataProvider ==
-                    null)
-                {
-                    objectDataProvider =
-                        (ObjectDataProvider) Application.Current.FindResource(
-                            StringTable2.ReadString(52072));
-                    m_provider =
-                        objectDataProvider;
-                }
-
-                return objectDataProvider;
+                if (m_provider == null)
+                    m_provider = (ObjectDataProvider) Application.Current.FindResource(StringTable2.ReadString(52072));
+                return m_provider;
             }
         }
 
@@ -132,8 +121,8 @@ namespace BrokenBot.Cultures
                     // culture.
                     Resources.Culture = culture;
                     ResourceProvider.Refresh();
-                    Logger.GetInstance().Log(string.Format(StringTable2.ReadString(52091), (object) culture),
-                        (Logger.LogLevel) (uint) ResourceTable2.ReadInt(27132), (Logger.Logtags) (uint) ResourceTable2.ReadInt(27136), (ResourceTable2.ReadInt(27140) != 0),
+                    Logger.GetInstance().Log(string.Format(StringTable2.ReadString(52091), culture),
+                        (Logger.LogLevel) ResourceTable2.ReadInt(27132), (Logger.Logtags) ResourceTable2.ReadInt(27136), (ResourceTable2.ReadInt(27140) != 0),
                         ResourceTable2.ReadInt(27144) != 0);
                     return ResourceTable2.ReadInt(27148) != 0;
                 }
@@ -141,8 +130,8 @@ namespace BrokenBot.Cultures
                 // The rejection message is read from Resources while the old culture is still
                 // active, so it appears in the current language.
                 Logger.GetInstance().Log(
-                    string.Format(Resources.CultureResources_Culture___0___not_available, (object) culture),
-                    (Logger.LogLevel) (uint) ResourceTable2.ReadInt(27152), (Logger.Logtags) (uint) ResourceTable2.ReadInt(27156), (ResourceTable2.ReadInt(27160) != 0),
+                    string.Format(Resources.CultureResources_Culture___0___not_available, culture),
+                    (Logger.LogLevel) ResourceTable2.ReadInt(27152), (Logger.Logtags) ResourceTable2.ReadInt(27156), (ResourceTable2.ReadInt(27160) != 0),
                     ResourceTable2.ReadInt(27164) != 0);
                 return ResourceTable2.ReadInt(27168) != 0;
             }
