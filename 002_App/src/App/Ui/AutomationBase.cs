@@ -97,10 +97,10 @@ namespace App.Ui
         protected abstract void ProcessImage(Image image);
         private enum ScanResult
         {
-            Idle = 10, // 0x0000000A
-            Running = 117, // 0x00000075
-            Paused = 88, // 0x00000058
-            Stopped = 90, // 0x0000005A
+            Idle = 10,
+            Running = 117,
+            Paused = 88,
+            Stopped = 90,
         }
         /// <summary>
         /// Bundles a private lock object, a list of DispatcherOperation objects and a sequence

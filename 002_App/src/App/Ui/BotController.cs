@@ -30,8 +30,8 @@ namespace App.Ui
         /// </summary>
         private static readonly BotController instance;
         /// <summary>
-        /// Start as IntPtr.Zero until a handle is stored; the two State properties compare against
-        /// that zero.
+        /// Start as IntPtr.Zero until a handle is stored; HasWindowHandle and HasProcessHandle
+        /// compare against that zero.
         /// </summary>
         private IntPtr windowHandle = IntPtr.Zero;
         private IntPtr processHandle = IntPtr.Zero;
@@ -103,17 +103,16 @@ namespace App.Ui
         }
 
         /// <summary>
-        /// The result comes from NativeHelper.Compare with IntPtr.Zero, so which way it reads
-        /// depends on that helper.
+        /// True once a handle is stored.
         /// </summary>
-        private bool WindowHandleState
+        private bool HasWindowHandle
         {
-            get { return NativeHelper.Compare(windowHandle, IntPtr.Zero); }
+            get { return windowHandle != IntPtr.Zero; }
         }
 
-        private bool ProcessHandleState
+        private bool HasProcessHandle
         {
-            get { return NativeHelper.Compare(processHandle, IntPtr.Zero); }
+            get { return processHandle != IntPtr.Zero; }
         }
 
         /// <summary>
@@ -144,19 +143,19 @@ namespace App.Ui
         /// </summary>
         public override IntPtr GetWindowHandle(bool refresh = false)
         {
-            if (refresh || !WindowHandleState)
+            if (refresh || !HasWindowHandle)
             {
                 process = FindProcess(WindowMatchers.Instance.MatchWindowTitle, WindowMatchers.Instance.MatchTrimmedTitle,
                     WindowMatchers.Instance.MatchTrimmedReplacedTitle);
                 windowHandle = process == null ? IntPtr.Zero : process.MainWindowHandle;
-                isAttached = WindowHandleState;
+                isAttached = HasWindowHandle;
             }
             return windowHandle;
         }
 
         public override IntPtr GetProcessHandle(bool refresh = false)
         {
-            if (refresh || !ProcessHandleState)
+            if (refresh || !HasProcessHandle)
             {
                 GetWindowHandle(refresh);
                 processHandle = process == null ? IntPtr.Zero : process.Handle;
@@ -191,7 +190,7 @@ namespace App.Ui
 
         public override bool HasFocus()
         {
-            return WindowHandleState && GetForegroundWindow() == windowHandle;
+            return HasWindowHandle && GetForegroundWindow() == windowHandle;
         }
 
         public override bool IsWindowVisible()
@@ -477,10 +476,10 @@ namespace App.Ui
 
         private enum RunState
         {
-            Idle = 10, // 0x0000000A
-            Starting = 117, // 0x00000075
-            Running = 88, // 0x00000058
-            Stopping = 90, // 0x0000005A
+            Idle = 10,
+            Starting = 117,
+            Running = 88,
+            Stopping = 90,
         }
 
         /// <summary>

@@ -1,24 +1,10 @@
 /*
- * Small helpers that the automation controller leans on: a handle comparison, the entry whose
- * window the controller looks for, the type of its output reader, and the progress state that the
- * dispatcher callbacks start, release, clean up and reset.
+ * Small helpers that the automation controller leans on: the entry whose window the controller
+ * looks for, the type of its output reader, and the progress state that the dispatcher callbacks
+ * start, release, clean up and reset.
  */
-using System;
-
 namespace App.Ui
 {
-    public static class NativeHelper
-    {
-        /// <summary>
-        /// True when the two handles differ, so comparing with IntPtr.Zero tells whether a handle
-        /// is stored.
-        /// </summary>
-        public static bool Compare(IntPtr left, IntPtr right)
-        {
-            return left != right;
-        }
-    }
-
     public static class BotStore
     {
         /// <summary>
